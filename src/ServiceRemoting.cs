@@ -79,10 +79,9 @@ namespace WMIService
 		public virtual byte ReadPowerPlane(byte bPlaneIndex)
 		{
 			byte temp = 0;
-			m_WMI->eReadPowerPlane(bPlaneIndex, temp);
+			m_WMI->eReadPowerPlane(bPlaneIndex, ref temp);
 
-			// Always returns 0, whatever the plane state is.
-			return 0;
+			return temp;
 		}
 		//-------------------------------------------------------------------------------
 

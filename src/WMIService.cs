@@ -1,6 +1,9 @@
 using System;
+using System.Collections;
 using System.Runtime.Remoting;
 using System.ComponentModel;
+using System.Runtime.Serialization.Formatters;
+using System.Security.Principal;
 
 using System.Runtime.Remoting.Channels;
 using System.Runtime.Remoting.Channels.Ipc;
@@ -61,6 +64,35 @@ namespace WMIService
 					components.Dispose();
 			}
 			base.Dispose( disposing );
+		}
+
+		/// <summary>
+		/// The main entry point for the process.
+		/// </summary>
+		static void Main()
+		{
+			ServiceBase.Run(new WMIServiceWinService());
+		}
+
+		/// <summary>
+		/// Start this service: publish myRemote on an IPC channel named after the service.
+		/// </summary>
+		protected override void OnStart(string[] args)
+		{
+			// Clients hand their callbacks to the alert events, which a lower filter level refuses.
+			BinaryServerFormatterSinkProvider provider = new BinaryServerFormatterSinkProvider();
+			provider.TypeFilterLevel = TypeFilterLevel.Full;
+
+			// The service runs under the system account; desktop users' clients must reach it.
+			Hashtable props = new Hashtable();
+			props["portName"] = ServiceName;
+			props["authorizedGroup"] = new SecurityIdentifier(WellKnownSidType.WorldSid, null).Translate(typeof(NTAccount)).Value;
+
+			m_IpcChan = new IpcChannel(props, null, provider);
+			ChannelServices.RegisterChannel(m_IpcChan, false);
+
+			myRemote = new ServiceRemoting();
+			RemotingServices.Marshal(myRemote, "ServiceRemoting");
 		}
 
 		/// <summary>
