@@ -1,7 +1,6 @@
 using System;
 using System.Threading;
 using WMIInterface;
-using WMIService;
 using Xunit;
 
 namespace WMIService.Tests
@@ -87,7 +86,7 @@ namespace WMIService.Tests
 		}
 
 		[Fact]
-		public void PowerLaunchExitsOnlyOnZeroStatus()
+		public void PowerLaunchSucceedsOnlyOnZeroStatus()
 		{
 			ServiceRemoting remoting = m_Service.myRemote;
 
