@@ -21,7 +21,7 @@ namespace WMIService
 		/// read only the first entry, so events registered on any later instance are never raised.
 		/// </summary>
 		private static ArrayList WMIAlerts = null;
-		private RemoteAlert st = null, su = null;
+		private RemoteAlert m_RemoteAlert = null, m_GSensorRemoteAlert = null;
 
 		public WMI*    m_WMI;
 		public CSetupDI*	m_SetupDI;
@@ -136,7 +136,7 @@ namespace WMIService
 		{
 			// Throws if no ServiceRemoting has been constructed yet, because the list is null or
 			// empty.
-			RemoteAlert alert = ((ServiceRemoting)WMIAlerts[0]).st;
+			RemoteAlert alert = ((ServiceRemoting)WMIAlerts[0]).m_RemoteAlert;
 
 			if (alert != null)
 			{
@@ -197,7 +197,7 @@ namespace WMIService
 		//-------------------------------------------------------------------------------
 		public static void GSensorAlert(int EventType)
 		{
-			RemoteAlert alert = ((ServiceRemoting)WMIAlerts[0]).su;
+			RemoteAlert alert = ((ServiceRemoting)WMIAlerts[0]).m_GSensorRemoteAlert;
 
 			if (alert != null)
 			{
@@ -217,12 +217,12 @@ namespace WMIService
 			[MethodImpl(MethodImplOptions.Synchronized)]
 			add
 			{
-				st = (RemoteAlert)Delegate.Combine(st, value);
+				m_RemoteAlert = (RemoteAlert)Delegate.Combine(m_RemoteAlert, value);
 			}
 			[MethodImpl(MethodImplOptions.Synchronized)]
 			remove
 			{
-				st = (RemoteAlert)Delegate.Remove(st, value);
+				m_RemoteAlert = (RemoteAlert)Delegate.Remove(m_RemoteAlert, value);
 			}
 		}
 
@@ -231,12 +231,12 @@ namespace WMIService
 			[MethodImpl(MethodImplOptions.Synchronized)]
 			add
 			{
-				su = (RemoteAlert)Delegate.Combine(su, value);
+				m_GSensorRemoteAlert = (RemoteAlert)Delegate.Combine(m_GSensorRemoteAlert, value);
 			}
 			[MethodImpl(MethodImplOptions.Synchronized)]
 			remove
 			{
-				su = (RemoteAlert)Delegate.Remove(su, value);
+				m_GSensorRemoteAlert = (RemoteAlert)Delegate.Remove(m_GSensorRemoteAlert, value);
 			}
 		}
 	}
