@@ -166,12 +166,8 @@ namespace WMIService
 		//-------------------------------------------------------------------------------
 		public virtual bool GraviSenseLaunch()
 		{
-			int iGraviSenseCtrlStatus;
-
-			iGraviSenseCtrlStatus = m_WMI->GraviSenseLaunch();
-
 			// Any non-negative status counts as success.
-			return (iGraviSenseCtrlStatus  >= 0);
+			return (m_WMI->GraviSenseLaunch() >= 0);
 		}
 
 		//-------------------------------------------------------------------------------
