@@ -18,7 +18,7 @@ using WMIInterface;
 
 public delegate void WMIClassEventIssue(int EventType);
 
-#endregion.
+#endregion
 
 #region Define Service Remoting
 
